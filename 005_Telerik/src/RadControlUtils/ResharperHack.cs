@@ -1,0 +1,9 @@
+namespace Telerik.RadControlUtils
+{
+    class ResharperHack
+    {
+        public ResharperHack()
+        {
+        }
+    }
+}
