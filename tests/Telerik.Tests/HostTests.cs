@@ -1,0 +1,14 @@
+using System;
+using Xunit;
+
+namespace Telerik.Tests
+{
+	public class SmokeTests
+	{
+		[Fact]
+		public void Runs()
+		{
+			Assert.Equal(2, 1 + 1);
+		}
+	}
+}
