@@ -485,7 +485,7 @@ namespace Telerik.RadRotatorUtils
             }
             foreach (System.Collections.DictionaryEntry entry in page.Items)
             {
-                if (entry.Key.ToString().IndexOf("System.Web.UI.ScriptManager") >= 0)
+                if (entry.Key.ToString().IndexOf("System.Web.UI.ScriptManager") >= 0 || entry.Key.ToString() == "System.Web.UI.IScriptManager")
                 {
                     page.Items[AjaxScriptManagerKey] = entry.Value;
                     return page.Items[AjaxScriptManagerKey];
