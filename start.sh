@@ -2,6 +2,7 @@
 # Builds if needed and serves the InputAndCalendar site (and the tests' pages under /tests) on http://127.0.0.1:8087/
 set -e
 cd "$(dirname "$0")"
+PATH="$PATH:/usr/sbin"
 [ -f 003_InputAndCalendar/bin/InputAndCalendar.dll ] || dotnet build 003_InputAndCalendar/InputAndCalendar.csproj
 mkdir -p .run/tmp
 apps="/:$PWD/003_InputAndCalendar"

@@ -9,11 +9,13 @@ namespace Telerik.WebControls.Design
 	public class RadRotatorDesigner : ControlDesigner
 	{
 		/// <summary>
-		/// Returns the placeholder HTML shown on the design surface.
+		/// Returns the placeholder HTML shown on the design surface, as large as the rotator.
 		/// </summary>
 		public override string GetDesignTimeHtml()
 		{
-			return CreatePlaceHolderDesignTimeHtml("The frames are built from the ContentFile or the DataSource at run time.");
+			RadRotator rotator = (RadRotator)Component;
+			return string.Format("<div style=\"width:{0};height:{1};border:1px dashed gray;\">RadRotator - {2}: the frames are built from the ContentFile or the DataSource at run time.</div>",
+				rotator.Width, rotator.Height, rotator.ID);
 		}
 	}
 }
