@@ -15,6 +15,8 @@ class AspNetRegIis
 		string ownVersion = null;
 		foreach (string line in File.ReadAllLines(Path.Combine(folder, "aspnet_regiis.versions")))
 		{
+			if (line.StartsWith("#"))
+				continue;
 			string[] parts = line.Split('\t');
 			string file = Path.Combine(folder, parts[2]);
 			if (Path.GetDirectoryName(file) == folder)

@@ -38,9 +38,11 @@ namespace Telerik.Tests
 		}
 
 		[Fact]
-		public void AWrongDataMemberIsAnError()
+		public void AWrongDataMemberADataSourceOfAnotherKindOrNoFramesAreErrors()
 		{
 			Assert.Contains("Missing DataMember Wrong", Host.Request("tests/Rotator.aspx?source=dataset&member=Wrong"));
+			Assert.Throws<ArgumentException>(() => new Telerik.WebControls.RadRotator().DataSource = 5);
+			Assert.Contains("RadRotator: You have not specified a template OR there is problem with your databinding expression", Host.Request("tests/Rotator.aspx"));
 		}
 
 		[Fact]
