@@ -8,7 +8,7 @@ namespace Telerik.WebControls
 	/// The template container of one RadRotator frame.
 	/// </summary>
 	[ToolboxItem(false)]
-	public class RadRotatorFrame : Control, INamingContainer, IDataItemContainer
+	public class RadRotatorFrame : Control, INamingContainer
 	{
 		#region Fields
 
@@ -49,22 +49,6 @@ namespace Telerik.WebControls
 			get
 			{
 				return _dataItem;
-			}
-		}
-
-		int IDataItemContainer.DataItemIndex
-		{
-			get
-			{
-				return _itemIndex;
-			}
-		}
-
-		int IDataItemContainer.DisplayIndex
-		{
-			get
-			{
-				return _itemIndex;
 			}
 		}
 

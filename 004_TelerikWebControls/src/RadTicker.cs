@@ -11,7 +11,6 @@ namespace Telerik.WebControls
 	/// </summary>
 	[ParseChildren(false)]
 	[ControlBuilder(typeof(RadTickerBuilder))]
-	[PersistChildren(true)]
 	[ToolboxData("<{0}:RadTicker runat=\"server\"></{0}:RadTicker>")]
 	public class RadTicker : Telerik.RadRotatorUtils.RadControl
 	{
@@ -100,11 +99,6 @@ namespace Telerik.WebControls
 			if (tagName.ToLower().EndsWith("radtickerline"))
 				return typeof(RadTickerLine);
 			return null;
-		}
-
-		public override bool AllowWhitespaceLiterals()
-		{
-			return false;
 		}
 	}
 }

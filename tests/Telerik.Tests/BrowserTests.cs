@@ -37,10 +37,10 @@ namespace Telerik.Tests
 			string first = Host.Browse("tests/Rotator.aspx?file=~/frames.xml&timeout=60000", 1000);
 			string then = Host.Browse("tests/Rotator.aspx?file=~/frames.xml&timeout=60000", 4000);
 
-			Assert.Contains("<span id=\"Rot_ctl03_T1_0\">ab</span>", first);
-			Assert.Contains("<span id=\"Rot_ctl03_T2_0\"></span>", first);
-			Assert.Contains("<span id=\"Rot_ctl03_T1_0\">cd</span>", then);
-			Assert.Contains("<span id=\"Rot_ctl03_T2_0\">ef</span>", then);
+			Assert.Contains("<span id=\"Rot_ctl03_T1\">ab</span>", first);
+			Assert.Contains("<span id=\"Rot_ctl03_T2\"></span>", first);
+			Assert.Contains("<span id=\"Rot_ctl03_T1\">cd</span>", then);
+			Assert.Contains("<span id=\"Rot_ctl03_T2\">ef</span>", then);
 		}
 	}
 }
