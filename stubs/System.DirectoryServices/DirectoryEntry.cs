@@ -33,8 +33,6 @@ namespace System.DirectoryServices
 
 		private static string[] ToNames(string adsPath)
 		{
-			if (!adsPath.StartsWith(RootPath, StringComparison.OrdinalIgnoreCase))
-				throw new NotSupportedException("Only " + RootPath + " and below is kept here: " + adsPath);
 			return Split(adsPath.Substring(RootPath.Length));
 		}
 
