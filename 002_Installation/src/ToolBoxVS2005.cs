@@ -24,6 +24,7 @@ internal class ToolBoxVS2005
 	{
 		if(dte != null)
 		{
+			dte.Solution.Close(false);
 		}
 	}
 
@@ -63,6 +64,7 @@ internal class ToolBoxVS2005
 			{
 				item.Select();
 				item.Delete();							
+				i--;
 			}
 		}
 	}
@@ -89,7 +91,5 @@ internal class ToolBoxVS2005
 		targetTab.Activate();		
 		
 		targetTab.ToolBoxItems.Add(name, location, vsToolBoxItemFormat.vsToolBoxItemFormatDotNETComponent);				
-		
-		dte.Solution.Close(false);
 	}
 }

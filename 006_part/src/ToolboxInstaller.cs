@@ -88,7 +88,7 @@ public class ToolBoxInstaller
 
 	private void Log(string sender, Exception error)
 	{
-		StreamWriter sw = new StreamWriter(this.config.TargetDir + "ToolBoxInstaller_log.txt", true);
+		StreamWriter sw = new StreamWriter(Path.Combine(this.config.TargetDir, "ToolBoxInstaller_log.txt"), true);
 		sw.WriteLine(sender + ": " + error.Message);
 		sw.WriteLine(sender + ": " + error.StackTrace);
 		sw.Close();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.Design;
 using System.Drawing;
@@ -7,6 +8,8 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Web.UI.Design;
 using System.Xml;
+using EnvDTE;
+using Moq;
 using Telerik.WebControls;
 using Telerik.WebControls.Design;
 using Xunit;
@@ -15,7 +18,7 @@ namespace Telerik.Tests
 {
 	/// <summary>
 	/// RadRotator at design time, and the setup programs: the deployment custom action on the stand-ins of stubs/,
-	/// and the toolbox installer's products file.
+	/// and the toolbox installer: its products file, and its work on a Visual Studio mocked with Moq.
 	/// </summary>
 	public class DesignAndSetupTests
 	{
@@ -104,6 +107,31 @@ namespace Telerik.Tests
 			Assert.Equal(new string[] {"RadRotator", "RadTicker"}, product.Controls);
 			Assert.Equal("RadRotator.Net2", product.Assembly);
 			Assert.Equal("bin/RadRotator.Net2.dll", product.AssemblyPath);
+		}
+
+		[Fact]
+		public void TheToolboxInstallerAddsEveryProductBeforeItClosesTheTemporarySolution()
+		{
+			ProductConfiguration products = new ProductConfiguration();
+			products.TargetDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+			foreach (string assembly in new string[] {"RadRotator.Net2", "RadOther.Net2"})
+				products.Products.Add(new ProductInfo { Assembly = assembly, AssemblyPath = "bin/" + assembly + ".dll", Controls = new string[] {assembly} });
+			// Visual Studio as Init leaves it: its toolbox window, and a temporary solution whose folder is to go
+			List<string> calls = new List<string>();
+			Mock<DTE> dte = new Mock<DTE> { DefaultValue = DefaultValue.Mock };
+			Mock<ToolBox> toolBox = new Mock<ToolBox> { DefaultValue = DefaultValue.Mock };
+			dte.Setup(d => d.Windows.Item("{B1E99781-AB81-11D0-B683-00AA00A3EE26}").Object).Returns(toolBox.Object);
+			dte.Setup(d => d.Solution.Close(false)).Callback(() => calls.Add("close"));
+			toolBox.Setup(t => t.ToolBoxTabs.Add("telerik").ToolBoxItems.Add(It.IsAny<string>(), It.IsAny<object>(), vsToolBoxItemFormat.vsToolBoxItemFormatDotNETComponent))
+				.Callback((string name, object location, vsToolBoxItemFormat format) => calls.Add(name + " " + location));
+			ToolBoxInstaller installer = (ToolBoxInstaller)Activator.CreateInstance(typeof(ToolBoxInstaller), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] {products, "telerik"}, null);
+			installer.Dte = dte.Object;
+			typeof(ToolBoxInstaller).GetField("tempDir", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Directory.CreateDirectory(Path.Combine(products.TargetDir, "dummyproj")).FullName);
+
+			installer.Install();
+
+			Assert.Equal(new string[] {"RadRotator.Net2 " + products.TargetDir + "/bin/RadRotator.Net2.dll", "RadOther.Net2 " + products.TargetDir + "/bin/RadOther.Net2.dll", "close"}, calls);
+			Assert.False(File.Exists(Path.Combine(products.TargetDir, "ToolBoxInstallerVS2005_log.txt")));
 		}
 	}
 }

@@ -35,6 +35,7 @@ namespace DeploymentActions {
 			regiisProcess.StartInfo.UseShellExecute = false;
 			regiisProcess.Start();
 			regiisProcess.WaitForExit();
+			regiisProcess.Dispose();
 		}
 
 		private string GreatestVersionForMajor(int majorVersion) {
@@ -81,7 +82,8 @@ namespace DeploymentActions {
 			regiisListProcess.Start();
 			regiisListProcess.WaitForExit();
 			
-			return regiisListProcess.StandardOutput.ReadToEnd();
+			using(regiisListProcess)
+				return regiisListProcess.StandardOutput.ReadToEnd();
 		}
 	}
 }

@@ -90,7 +90,7 @@ namespace DeploymentActions
                 catch(Exception e)
                 {
                     MessageBox.Show("Error creating virtual directories.  Exception details:\n" + e.Message);
-                    break;
+                    throw new InstallException("Error creating virtual directories.", e);
                 }
             }
         }

@@ -29,7 +29,7 @@ namespace Telerik.RadRotatorUtils
 			XmlSchemaCollection schemaColl = new XmlSchemaCollection();
 			schemaColl.Add("", xsdDoc);
 
-			XmlTextReader      customValuesDocReader	= new XmlTextReader(new MemoryStream(System.Text.ASCIIEncoding.ASCII.GetBytes(xmlDoc.OuterXml)));
+			XmlTextReader      customValuesDocReader	= new XmlTextReader(new StringReader(xmlDoc.OuterXml));
 			XmlValidatingReader	docValidator			= new XmlValidatingReader(customValuesDocReader);
 			docValidator.XmlResolver = null;
 

@@ -154,7 +154,9 @@ namespace Telerik.SystemTools {
             try {
                 currentEntry.Properties["Path"].Value = newPath;
                 currentEntry.CommitChanges();
-            } catch {}
+            } catch(Exception e) {
+                throw new VirtualDirectoryException("Cannot set the path of the virtual directory " + _alias + ".", e);
+            }
         }
         #endregion
         #region [Public members]

@@ -10,6 +10,7 @@ internal class ToolBoxInstaller : Telerik.Installation.IMessageFilter
 	public EnvDTE.DTE Dte;
 	public string telerikTabName;
 	ProductConfiguration config;
+	static string tempDir;
 
 	#region IMessageFilter members
 
@@ -65,6 +66,7 @@ internal class ToolBoxInstaller : Telerik.Installation.IMessageFilter
 	{
 		if(toolBox != null)
 			toolBox.cleanUp();
+		Directory.Delete(tempDir, true);
 	}
 
 	void AddToToolBox()
@@ -139,8 +141,8 @@ internal class ToolBoxInstaller : Telerik.Installation.IMessageFilter
 		DTE dte2 = (DTE)Activator.CreateInstance(oDteType, true);
 			
 
-		string tempName = Path.GetFileNameWithoutExtension(Path.GetTempFileName());
-		string tempDir = String.Format("{0}{1}", Path.GetTempPath(), tempName);
+		string tempName = Path.GetFileNameWithoutExtension(Path.GetRandomFileName());
+		tempDir = String.Format("{0}{1}", Path.GetTempPath(), tempName);
 			
 		EnvDTE80.Solution2 soln = dte2.Solution as EnvDTE80.Solution2;
 		string projectTemplate = soln.GetProjectTemplate("WindowsApplication.zip", "CSharp");
@@ -159,7 +161,7 @@ internal class ToolBoxInstaller : Telerik.Installation.IMessageFilter
 
 	void Log(string sender, Exception error) 
 	{
-		using (StreamWriter sw = new StreamWriter(config.TargetDir + "ToolBoxInstallerVS2005_log.txt", true))
+		using (StreamWriter sw = new StreamWriter(Path.Combine(config.TargetDir, "ToolBoxInstallerVS2005_log.txt"), true))
 		{
 			sw.WriteLine(sender + ": " + error.Message);
 			sw.WriteLine(sender + ": " + error.StackTrace);
