@@ -882,40 +882,40 @@ namespace Telerik.WebControls
 	
 			_hasTickers = true;
 
-			ArrayList _tickers = GetTickers(this);
+			ArrayList tickers = GetTickers(this);
 
-			Hashtable tt = new Hashtable();
+			Hashtable frameTickers = new Hashtable();
 			
-			foreach(TickerInRotator tir in _tickers)
+			foreach(TickerInRotator tir in tickers)
 			{
-				if(!tt.Contains(tir._parent.ClientID))
-					tt[tir._parent.ClientID] = new Queue();
-				((Queue)(tt[tir._parent.ClientID])).Enqueue(tir._ticker);
+				if(!frameTickers.Contains(tir._parent.ClientID))
+					frameTickers[tir._parent.ClientID] = new Queue();
+				((Queue)(frameTickers[tir._parent.ClientID])).Enqueue(tir._ticker);
 			}
 
 			StringBuilder sb = new StringBuilder();
 
-			sb.AppendFormat("{0}.TickerIdArray{1}", ClientID, GetTickerIdArray(_tickers));
+			sb.AppendFormat("{0}.TickerIdArray{1}", ClientID, GetTickerIdArray(tickers));
 
-			sb.AppendFormat("{0}.NumberOfTickers = {1};", ClientID, _tickers.Count);
+			sb.AppendFormat("{0}.NumberOfTickers = {1};", ClientID, tickers.Count);
 
-			foreach(string s in tt.Keys)
+			foreach(string frameId in frameTickers.Keys)
 			{
 			
-				string s1 = ((RadTicker)((Queue)(tt[s])).Peek()).ClientID;
-				sb.AppendFormat("{0}.{1}_s = '{2}.StartTicker();';", ClientID, s, s1);
+				string firstTickerId = ((RadTicker)((Queue)(frameTickers[frameId])).Peek()).ClientID;
+				sb.AppendFormat("{0}.{1}_s = '{2}.StartTicker();';", ClientID, frameId, firstTickerId);
 
-				if(((Queue)(tt[s])).Count > 1)
+				if(((Queue)(frameTickers[frameId])).Count > 1)
 				{
-					int t = ((Queue)(tt[s])).Count;
-					for(int i = 1 ; i<t ; ++i)
+					int tickerCount = ((Queue)(frameTickers[frameId])).Count;
+					for(int i = 1 ; i<tickerCount ; ++i)
 					{
 						
-						RadTicker t1 =(RadTicker)((Queue)(tt[s])).Dequeue();
+						RadTicker ticker =(RadTicker)((Queue)(frameTickers[frameId])).Dequeue();
 												
-						string s2 = ((RadTicker)((Queue)(tt[s])).Peek()).ClientID;
+						string nextTickerId = ((RadTicker)((Queue)(frameTickers[frameId])).Peek()).ClientID;
 						
-						t1.OnTickerEndCode = s2 + ".StartTicker();"; 
+						ticker.OnTickerEndCode = nextTickerId + ".StartTicker();"; 
 					}
 				}
 
@@ -924,11 +924,11 @@ namespace Telerik.WebControls
 			return sb.ToString();
 		}
 
-		private string GetTickerIdArray(ArrayList _tickers)
+		private string GetTickerIdArray(ArrayList tickers)
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.AppendFormat(" = new Array(");
-			foreach(TickerInRotator tir in _tickers)
+			foreach(TickerInRotator tir in tickers)
 				sb.AppendFormat("'{0}',", tir._ticker.ClientID);
 			//remove last ,
 			string s = sb.ToString();
@@ -937,11 +937,11 @@ namespace Telerik.WebControls
 			return s;
 		}
 
-		private string GetFrameIdArray(RadRotatorFrameCollection _items)
+		private string GetFrameIdArray(RadRotatorFrameCollection frames)
 		{
 			StringBuilder sb = new StringBuilder();
 			sb.AppendFormat(" = new Array(");
-			foreach(RadRotatorFrame rf in _items)
+			foreach(RadRotatorFrame rf in frames)
 				sb.AppendFormat("'{0}',", rf.Parent.ClientID);
 			//remove last ,
 			string s = sb.ToString();
@@ -964,7 +964,7 @@ namespace Telerik.WebControls
 
 		private ArrayList GetTickers(Control ctrl)
 		{
-			ArrayList a = new ArrayList();
+			ArrayList tickers = new ArrayList();
 			if(ctrl.Controls.Count == 0)
 				return null;
 			
@@ -975,19 +975,19 @@ namespace Telerik.WebControls
 					TickerInRotator tir;
 					tir._parent = ctrl.Parent;
 					tir._ticker = (RadTicker)c;
-					a.Add(tir);
+					tickers.Add(tir);
 				}
 				if(c.Controls.Count > 0)
 				{
-					ArrayList b = GetTickers(c);
-					if(b!=null)
+					ArrayList childTickers = GetTickers(c);
+					if(childTickers!=null)
 					{
-						foreach(TickerInRotator bb in b)
-							a.Add(bb);
+						foreach(TickerInRotator childTicker in childTickers)
+							tickers.Add(childTicker);
 					}
 				}
 			}
-			return a;
+			return tickers;
 		}
 
 		private bool HasTickers(Control ctrl)
@@ -1501,8 +1501,8 @@ namespace Telerik.WebControls
 			// ClientID of the RadRotator control + "_" + ClientID of the RadRotatorFrame control
 			// we need the frame ClientID - that's why we split the eventArgument
 
-			string [] p = eventArgument.Split('_');
-			string radFrameClientId = p[p.Length-1];
+			string [] idParts = eventArgument.Split('_');
+			string radFrameClientId = idParts[idParts.Length-1];
 
 			// find the radFrame & its index
 			Control c = FindControl(radFrameClientId);
