@@ -145,8 +145,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				Object obj1 = ViewState["ToolTip"];
-				return((obj1 == null) ? String.Empty : (string)obj1);
+				Object obj = ViewState["ToolTip"];
+				return((obj == null) ? String.Empty : (string)obj);
 			}
 			set
 			{
@@ -226,8 +226,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["CustomTransitionFilter"];
-				return((obj1 == null) ? String.Empty : (string)obj1);
+				object obj = ViewState["CustomTransitionFilter"];
+				return((obj == null) ? String.Empty : (string)obj);
 			}
 			set
 			{
@@ -245,8 +245,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["FrameTimeout"];
-				return((obj1 == null) ? 4000 : (int)obj1);
+				object obj = ViewState["FrameTimeout"];
+				return((obj == null) ? 4000 : (int)obj);
 			}
 			set
 			{
@@ -264,8 +264,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["FramesToShow"];
-				return((obj1 == null) ? 1 : (int)obj1);
+				object obj = ViewState["FramesToShow"];
+				return((obj == null) ? 1 : (int)obj);
 			}
 			set
 			{
@@ -283,8 +283,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["ScrollSpeed"];
-				return((obj1 == null) ? 10 : (int)obj1);
+				object obj = ViewState["ScrollSpeed"];
+				return((obj == null) ? 10 : (int)obj);
 			}
 		set
 			{
@@ -302,8 +302,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["ScrollDirection"];
-				return((obj1 == null) ? RotatorScrollDirection.Up : (RotatorScrollDirection)obj1);
+				object obj = ViewState["ScrollDirection"];
+				return((obj == null) ? RotatorScrollDirection.Up : (RotatorScrollDirection)obj);
 			}
 			set
 			{
@@ -321,8 +321,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["TransitionType"];
-				return((obj1 == null) ? RotatorTransitionType.Slideshow : (RotatorTransitionType)obj1);
+				object obj = ViewState["TransitionType"];
+				return((obj == null) ? RotatorTransitionType.Slideshow : (RotatorTransitionType)obj);
 			}
 			set
 			{
@@ -340,8 +340,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["TransitionEffect"];
-				return((obj1 == null) ? RotatorTransitionEffect.NONE : (RotatorTransitionEffect)obj1);
+				object obj = ViewState["TransitionEffect"];
+				return((obj == null) ? RotatorTransitionEffect.NONE : (RotatorTransitionEffect)obj);
 			}
 			set
 			{
@@ -359,8 +359,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["UseSmoothScroll"];
-				return((obj1 == null) ? true : (bool)obj1);
+				object obj = ViewState["UseSmoothScroll"];
+				return((obj == null) ? true : (bool)obj);
 			}
 			set
 			{
@@ -378,8 +378,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["UseRandomSlide"];
-				return((obj1 == null) ? false : (bool)obj1);
+				object obj = ViewState["UseRandomSlide"];
+				return((obj == null) ? false : (bool)obj);
 			}
 			set
 			{
@@ -397,8 +397,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["Height"];
-				return((obj1 == null) ? Unit.Pixel(100) : (Unit)obj1);
+				object obj = ViewState["Height"];
+				return((obj == null) ? Unit.Pixel(100) : (Unit)obj);
 			}
 			set
 			{
@@ -420,8 +420,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["Width"];
-				return((obj1 == null) ? Unit.Pixel(300) : (Unit)obj1);
+				object obj = ViewState["Width"];
+				return((obj == null) ? Unit.Pixel(300) : (Unit)obj);
 			}
 			set
 			{
@@ -443,8 +443,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["SmoothScrollDelay"];
-				return((obj1 == null) ? 10 : (int)obj1);
+				object obj = ViewState["SmoothScrollDelay"];
+				return((obj == null) ? 10 : (int)obj);
 			}
 			set
 			{
@@ -530,8 +530,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["ContentFile"];
-				return((obj1 == null) ? String.Empty : (string)obj1);
+				object obj = ViewState["ContentFile"];
+				return((obj == null) ? String.Empty : (string)obj);
 			}
 			set
 			{

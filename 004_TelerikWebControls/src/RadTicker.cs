@@ -32,8 +32,8 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				object obj1 = ViewState["OnTickerEndCode"];
-				return((obj1 == null) ? String.Empty : (string)obj1);
+				object obj = ViewState["OnTickerEndCode"];
+				return((obj == null) ? String.Empty : (string)obj);
 			}
 			set
 			{
