@@ -23,16 +23,15 @@ internal class ProductConfiguration
 		for (int i = 0; i < productNodes.Count; i++)
 		{
 			XmlNode productNode = productNodes[i];
-			ProductInfo toolBoxInfo = new ProductInfo();
+			ProductInfo product = new ProductInfo();
 
 			string controls = productNode.Attributes["controls"].Value;
-			string delims = ";";
-			toolBoxInfo.Controls = controls.Split(delims[0]);
+			product.Controls = controls.Split(';');
 
-			toolBoxInfo.Assembly = productNode.Attributes["assembly"].Value;
-			toolBoxInfo.AssemblyPath = productNode.Attributes["assemblypath"].Value;
+			product.Assembly = productNode.Attributes["assembly"].Value;
+			product.AssemblyPath = productNode.Attributes["assemblypath"].Value;
 
-			productsConfig.Products.Add(toolBoxInfo);
+			productsConfig.Products.Add(product);
 		}
 
 		return productsConfig;

@@ -808,8 +808,7 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				string[] scripts = new string[]	{"RadRotator.js", "RadTicker.js"};
-				return scripts;
+				return new string[]	{"RadRotator.js", "RadTicker.js"};
 			}
 		}
 
@@ -818,8 +817,7 @@ namespace Telerik.WebControls
 		{
 			get
 			{
-				string[] strCss = new string[] {};
-				return strCss;
+				return new string[] {};
 			}
 		}
 

@@ -9,10 +9,9 @@ namespace Telerik.RadRotatorUtils
 
         public ControlVersion()
         {
-            Assembly a = Assembly.GetExecutingAssembly();
-            string anFullName = a.FullName;
-            assemblyVersion = new Version(Regex.Match(anFullName, @"(?<=Version=)(\d+\.\d+\.\d+\.\d+)").Value);
-            assemblyName = Regex.Match(anFullName, @"([\.\w]+)(?=,)").Value;
+            string assemblyFullName = Assembly.GetExecutingAssembly().FullName;
+            assemblyVersion = new Version(Regex.Match(assemblyFullName, @"(?<=Version=)(\d+\.\d+\.\d+\.\d+)").Value);
+            assemblyName = Regex.Match(assemblyFullName, @"([\.\w]+)(?=,)").Value;
         }
 
         Version assemblyVersion;

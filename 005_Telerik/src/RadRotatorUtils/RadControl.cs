@@ -371,9 +371,9 @@ namespace Telerik.RadRotatorUtils
 
         internal static bool IsUpdatePanel(Control target)
         {
-            Type ups = Type.GetType("System.Web.UI.UpdatePanel, System.Web.Extensions, Version=1.0.61025.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35");
-            if (ups == null) return false;
-            return ups.IsInstanceOfType(target);
+            Type updatePanelType = Type.GetType("System.Web.UI.UpdatePanel, System.Web.Extensions, Version=1.0.61025.0, Culture=neutral, PublicKeyToken=31bf3856ad364e35");
+            if (updatePanelType == null) return false;
+            return updatePanelType.IsInstanceOfType(target);
         }
 
         protected override void OnPreRender(EventArgs e)

@@ -138,19 +138,19 @@ internal class ToolBoxInstaller : Telerik.Installation.IMessageFilter
 	static DTE Init()
 	{
 		Type oDteType = Type.GetTypeFromProgID(DTEVersion);
-		DTE dte2 = (DTE)Activator.CreateInstance(oDteType, true);
+		DTE dte = (DTE)Activator.CreateInstance(oDteType, true);
 			
 
 		string tempName = Path.GetFileNameWithoutExtension(Path.GetRandomFileName());
 		tempDir = String.Format("{0}{1}", Path.GetTempPath(), tempName);
 			
-		EnvDTE80.Solution2 soln = dte2.Solution as EnvDTE80.Solution2;
+		EnvDTE80.Solution2 soln = dte.Solution as EnvDTE80.Solution2;
 		string projectTemplate = soln.GetProjectTemplate("WindowsApplication.zip", "CSharp");
 
 		// Create the project in the temp directory				
-		Project testProj = soln.AddFromTemplate(projectTemplate, tempDir, "dummyproj", false);
+		soln.AddFromTemplate(projectTemplate, tempDir, "dummyproj", false);
 			
-		return dte2;
+		return dte;
 	}
 
 	public void Revoke()
@@ -223,10 +223,9 @@ internal class ToolBoxInstaller : Telerik.Installation.IMessageFilter
 			
 			//Handle the busy threads problem
 			ToolBoxInstaller msgFilterObj = new ToolBoxInstaller(productsConfig, toolboxName);
-			Telerik.Installation.IMessageFilter newMsgFilter = (Telerik.Installation.IMessageFilter)msgFilterObj;
 			Telerik.Installation.IMessageFilter oldMsgFilter;
 
-			ToolBoxInstaller.CoRegisterMessageFilter(newMsgFilter, out oldMsgFilter);
+			ToolBoxInstaller.CoRegisterMessageFilter(msgFilterObj, out oldMsgFilter);
 
 			try
 			{				
