@@ -59,7 +59,7 @@ public class ToolBoxInstaller
 
 	private void AddToToolBox()
 	{
-		object toolBox = DBNull.Value;
+		ToolBox toolBox = null;
 
 		try
 		{
@@ -69,11 +69,11 @@ public class ToolBoxInstaller
 			{
 				ProductInfo info = (ProductInfo)config.Products[i];
 
-				((ToolBox)toolBox).purgeControls(info.Controls);
+				toolBox.purgeControls(info.Controls);
 
 				string path = Path.Combine(this.config.TargetDir, info.AssemblyPath);
 
-				((ToolBox)toolBox).addControl(info.Assembly, path);
+				toolBox.addControl(info.Assembly, path);
 			}
 		}
 		catch (Exception error)
@@ -108,7 +108,7 @@ public class ToolBoxInstaller
 
 	private void RemoveFromToolBox()
 	{
-		object toolBox = DBNull.Value;
+		ToolBox toolBox = null;
 		try
 		{
 			toolBox = new ToolBox(telerikTabName);
@@ -116,10 +116,10 @@ public class ToolBoxInstaller
 			for (int i = 0; i < config.Products.Count; i++)
 			{
 				ProductInfo info = (ProductInfo)config.Products[i];
-				((ToolBox)toolBox).purgeControls(info.Controls);
+				toolBox.purgeControls(info.Controls);
 			}
 
-			((ToolBox)toolBox).clearTab();
+			toolBox.clearTab();
 		}
 		catch (Exception error)
 		{
@@ -131,10 +131,10 @@ public class ToolBoxInstaller
 		}
 	}
 
-	private void CleanUp(object toolBox)
+	private void CleanUp(ToolBox toolBox)
 	{
-		if (toolBox != DBNull.Value)
-			((ToolBox)toolBox).cleanUp();
+		if (toolBox != null)
+			toolBox.cleanUp();
 	}
 
 	private ProductConfiguration config;
